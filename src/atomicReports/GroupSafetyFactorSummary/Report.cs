@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 
 using System.IO;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 using PPL_Lib;
 
@@ -58,7 +58,7 @@ namespace OCalcProReporting
             {
                 string directory = Path.GetDirectoryName(fi.FullName);
 
-                int indexLastSlash = directory.LastIndexOf('\\');
+                int indexLastSlash = directory.LastIndexOf(Path.DirectorySeparatorChar);
                 cPoleLine = directory.Substring(indexLastSlash + 1);
 
                 // Only use the first filename because they are all the same.
@@ -68,8 +68,8 @@ namespace OCalcProReporting
             cPPLMain.BuildStandardGroupReportHeader(cDocument, "Safety Factor Summary Report", cPoleLine);
 
             // Make the report orientation Landscape
-            cDocument.DefaultPageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
-            cDocument.LastSection.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
+            cDocument.DefaultPageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+            cDocument.LastSection.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
 
             Paragraph buffer = cDocument.LastSection.AddParagraph("\n");
             buffer.Format.Borders.Top.Color = Colors.Blue;
