@@ -12,11 +12,6 @@ if (arguments.Remove("--si"))
 {
     PPLGridModel.Attribute.UnitsConvention = PPLGridModel.Attribute.UNITS_CONVENTION.SI;
 }
-if (arguments.Count < 2)
-{
-    Console.WriteLine("Usage: dotnet run --project example -- [--si] OUT.pdf POLEFILE...");
-    return 1;
-}
 
 List<FileInfo> poleFiles = arguments.Skip(1).Select(file => new FileInfo(file)).ToList();
 PPLMain main = new PPLMain();
@@ -33,4 +28,3 @@ renderer.RenderDocument();
 string output = Path.GetFullPath(arguments[0]);
 renderer.Save(output);
 Console.WriteLine(output);
-return 0;

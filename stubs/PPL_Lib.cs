@@ -61,7 +61,10 @@ namespace PPL_Lib
 
     public class Moment
     {
+        public const double cNewtonMetersPerFootLb = 1.3558179483;
         public double cFootLbs;
+
+        public double cNewtonMeters { get { return cFootLbs * cNewtonMetersPerFootLb; } }
     }
 
     public class Load
@@ -83,9 +86,10 @@ namespace PPL_Lib
             return double.Parse(pElement.GetValueAndConvertToString(pName), CultureInfo.InvariantCulture);
         }
 
+        // In the units convention, as the report shows it.
         public double BendingMomentCapacityAtHeight(double pHeight)
         {
-            return Value(cPole, "Moment Capacity");
+            return Value(cPole, "Moment Capacity") * (PPLGridModel.Attribute.UnitsConvention == PPLGridModel.Attribute.UNITS_CONVENTION.SI ? Moment.cNewtonMetersPerFootLb : 1);
         }
 
         public Moment GLMoment(bool pOption)
@@ -146,7 +150,7 @@ namespace PPL_Lib
         public PoleLoadInfo CurrentPoleLoadInfo;
         private PPLPole cPole;
 
-        // Reads a pole file: an XML element for each element, named by its class, whose attributes are its values.
+        // Reads a pole file, as README.md describes it.
         public PPLPole OpenPole(FileInfo pFile)
         {
             cPole = (PPLPole)Read(XElement.Load(pFile.FullName));

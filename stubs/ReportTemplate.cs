@@ -14,7 +14,6 @@ namespace OCalcProReporting
             STANDALONE
         }
 
-        // Set by the host to hide the report.
         public bool Filtered;
 
         public abstract REPORT_TYPE Type { get; }

@@ -57,9 +57,7 @@ namespace OCalcProReporting.Tests
         public void OffersItselfAsAGroupReportUntilFiltered()
         {
             Assert.Equal(ReportTemplate.REPORT_TYPE.GROUP, cReport.Type);
-            Assert.Equal("Safety Factor Summary", cReport.Name);
-            Assert.Equal("Safety Factor Summary", cReport.Description);
-            Assert.Equal("Safety Factor Summary", cReport.ToString());
+            Assert.All(new[] { cReport.Name, cReport.Description, cReport.ToString() }, name => Assert.Equal("Safety Factor Summary", name));
             Assert.True(cReport.IsApplicable(cPPLMain, null) && cReport.IsApplicableForType(PPLMain.POLE_TYPE.WOOD));
             cReport.Filtered = true;
             Assert.False(cReport.IsApplicable(cPPLMain, null) || cReport.IsApplicableForType(PPLMain.POLE_TYPE.WOOD));
@@ -78,7 +76,9 @@ namespace OCalcProReporting.Tests
             PPLGridModel.Attribute.UnitsConvention = PPLGridModel.Attribute.UNITS_CONVENTION.SI;
             try
             {
-                Assert.All(Texts(Run().Rows[0])[3..5], label => Assert.EndsWith("(N-M)", label));
+                table = Run(Pole("31000", "2500"));
+                Assert.All(Texts(table.Rows[0])[3..5], label => Assert.EndsWith("(N-M)", label));
+                Assert.Equal(new[] { "70502.5", "42030.4" }, Texts(table.Rows[1])[3..5]);
             }
             finally
             {

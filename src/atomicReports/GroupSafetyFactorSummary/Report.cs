@@ -133,7 +133,7 @@ namespace OCalcProReporting
             row[3].AddParagraph(cPPLMain.CurrentPoleLoadInfo.BendingMomentCapacityAtHeight(0).ToString("0.0"));
 
             // Column[4] = Bending Moment at GL
-            row[4].AddParagraph(cPPLMain.CurrentPoleLoadInfo.GLMoment(true).cFootLbs.ToString("0.0"));
+            row[4].AddParagraph((PPLGridModel.Attribute.UnitsConvention == PPLGridModel.Attribute.UNITS_CONVENTION.SI ? cPPLMain.CurrentPoleLoadInfo.GLMoment(true).cNewtonMeters : cPPLMain.CurrentPoleLoadInfo.GLMoment(true).cFootLbs).ToString("0.0"));
 
             // Column[5] = Pole Bending Safety Factor
             double cPoleFactorOfSafety = cPPLMain.CurrentPoleLoadInfo.PoleFactorOfSafety(cPPLMain.GetPole());
