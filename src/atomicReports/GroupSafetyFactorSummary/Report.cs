@@ -161,7 +161,6 @@ namespace OCalcProReporting
             // Column[7] = Guy Safety factor
             double cWorstGuyTensileRatio = double.NaN;
             string guyTensileRatioString = "N/A";
-            PPLGuyBrace currentGuyBrace;
             foreach (PPLElement child in pPole.Children)
             {
                 if (child is PPLAnchor)
@@ -170,8 +169,7 @@ namespace OCalcProReporting
                     {
                         if (childrenOfAnchor is PPLGuyBrace)
                         {
-                            currentGuyBrace = (PPLGuyBrace)childrenOfAnchor;
-                            PPLGuyBrace.GuyBraceReportingSummary currentGuyBraceReportingSummary = cPPLMain.CurrentPoleLoadInfo.GetGuyBraceReportingSummary(currentGuyBrace);
+                            PPLGuyBrace.GuyBraceReportingSummary currentGuyBraceReportingSummary = cPPLMain.CurrentPoleLoadInfo.GetGuyBraceReportingSummary((PPLGuyBrace)childrenOfAnchor);
 
                             double currentGuyTensileRatio = currentGuyBraceReportingSummary.cRatedTensileStrengthLbs / currentGuyBraceReportingSummary.cMaxTensionApplied;
 
